@@ -5,6 +5,8 @@ using System.Text;
 using System.Web;
 using HelpersAutoprov;
 using HelpersObnorelPublic;
+using IncomingParams = HelpersAutoprov.IncomingParams;
+using Common = HelpersObnorelPublic.Common;
 
 public class poll : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {

@@ -4,7 +4,7 @@ namespace ASP {
     using System.Web.SessionState;
 
     [global::System.Runtime.CompilerServices.CompilerGlobalScopeAttribute()]
-    public class xwcg_aspx: global::xwcg {
+    public class xwcg_aspx: global::xwcg2016 {
 
         private static bool @__initialized;
 

@@ -1,0 +1,124 @@
+-- The autoprovisioning database: schemes, their templates, groups and accounts, the poll data and the poll requests.
+CREATE TABLE IF NOT EXISTS Templates (
+  GUID VARCHAR(64) PRIMARY KEY,
+  BaseTemplateGUID VARCHAR(64) NOT NULL DEFAULT '',
+  MessageType INT NULL -- set on the templates sent with an error (AutoprovConsts.MessageTypes)
+);
+CREATE TABLE IF NOT EXISTS TemplateParams (
+  TemplateGUID VARCHAR(64) NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  Value TEXT NOT NULL,
+  PRIMARY KEY (TemplateGUID, Name)
+);
+CREATE TABLE IF NOT EXISTS TemplateSkips (
+  TemplateGUID VARCHAR(64) NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  ValueType INT NOT NULL DEFAULT 0, -- HelpersAutoprov.Enums.SkipListValue
+  PRIMARY KEY (TemplateGUID, Name)
+);
+CREATE TABLE IF NOT EXISTS Schemes (
+  GUID VARCHAR(64) PRIMARY KEY,
+  TemplateGUID VARCHAR(64) NOT NULL DEFAULT '',
+  active TINYINT(1) NOT NULL DEFAULT 1,
+  validUntil DATETIME NOT NULL DEFAULT '1899-12-30', -- 1899: no end
+  pollTimer INT NOT NULL DEFAULT 0,
+  disablePoll TINYINT(1) NOT NULL DEFAULT 0,
+  maxLicences INT NOT NULL DEFAULT 0,
+  priorPoll TINYINT(1) NOT NULL DEFAULT 0,
+  pollIndex INT NOT NULL DEFAULT 0,
+  ACSActive TINYINT(1) NOT NULL DEFAULT 0,
+  ACSServer VARCHAR(255) NOT NULL DEFAULT '',
+  forceDisplayName TINYINT(1) NOT NULL DEFAULT 0,
+  forceUsername TINYINT(1) NOT NULL DEFAULT 0,
+  forceAuthUsername TINYINT(1) NOT NULL DEFAULT 0,
+  forcePassword TINYINT(1) NOT NULL DEFAULT 0,
+  isBrand TINYINT(1) NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS AccountGroups (
+  GUID VARCHAR(64) PRIMARY KEY,
+  SchemeGUID VARCHAR(64) NOT NULL,
+  TemplateGUID VARCHAR(64) NOT NULL DEFAULT '',
+  priorPoll TINYINT(1) NOT NULL DEFAULT 0,
+  pollIndex INT NOT NULL DEFAULT -1 -- -1: none of its own
+);
+CREATE TABLE IF NOT EXISTS Accounts (
+  GUID VARCHAR(64) PRIMARY KEY,
+  SchemeGUID VARCHAR(64) NOT NULL,
+  GroupGUID VARCHAR(64) NOT NULL DEFAULT '',
+  pollIndex INT NOT NULL DEFAULT -1, -- -1: none of its own
+  displayName VARCHAR(255) NOT NULL DEFAULT '',
+  username VARCHAR(255) NOT NULL DEFAULT '',
+  authUsername VARCHAR(255) NOT NULL DEFAULT '',
+  password VARCHAR(255) NOT NULL DEFAULT '',
+  intusername VARCHAR(255) NOT NULL DEFAULT '',
+  intpassword VARCHAR(255) NOT NULL DEFAULT '',
+  winuser VARCHAR(255) NOT NULL DEFAULT '',
+  workgroup VARCHAR(255) NOT NULL DEFAULT '',
+  domain VARCHAR(255) NOT NULL DEFAULT '',
+  comname VARCHAR(255) NOT NULL DEFAULT '',
+  pcip VARCHAR(64) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS AccountCredentials (
+  AccountGUID VARCHAR(64) NOT NULL,
+  CredentialsIndex INT NOT NULL,
+  DisplayName VARCHAR(255) NOT NULL DEFAULT '',
+  Username VARCHAR(255) NOT NULL DEFAULT '',
+  AuthUsername VARCHAR(255) NOT NULL DEFAULT '',
+  Password VARCHAR(255) NOT NULL DEFAULT '',
+  PRIMARY KEY (AccountGUID, CredentialsIndex)
+);
+CREATE TABLE IF NOT EXISTS ak_credentials (
+  TicketID VARCHAR(255) PRIMARY KEY,
+  Username VARCHAR(255) NOT NULL DEFAULT '',
+  Password VARCHAR(255) NOT NULL DEFAULT '',
+  DisplayName VARCHAR(255) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS PollMessageEditor (
+  GUID VARCHAR(64) PRIMARY KEY,
+  Message TEXT NOT NULL,
+  Position INT NOT NULL DEFAULT 0, -- AutoprovConsts.Intern.MessagePosition
+  Width INT NOT NULL DEFAULT 300,
+  Height INT NOT NULL DEFAULT 200,
+  Modal INT NOT NULL DEFAULT 0,
+  FadeInMs INT NOT NULL DEFAULT 0,
+  FormBorder INT NOT NULL DEFAULT 1,
+  TopMost INT NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS PollMessages (
+  GUID VARCHAR(64) PRIMARY KEY,
+  PollMessageID VARCHAR(64) NOT NULL DEFAULT '',
+  AccountGUID VARCHAR(64) NOT NULL DEFAULT '',
+  GroupGUID VARCHAR(64) NOT NULL DEFAULT '',
+  SchemeGUID VARCHAR(64) NOT NULL DEFAULT '', -- set on the messages to the whole scheme
+  MessageEditorGUID VARCHAR(64) NOT NULL,
+  MessageDateLimit DATETIME NOT NULL,
+  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+CREATE TABLE IF NOT EXISTS PollReloads (
+  AccountGUID VARCHAR(64) NOT NULL DEFAULT '',
+  SchemeGUID VARCHAR(64) NOT NULL DEFAULT '',
+  PollDateLimit DATETIME NOT NULL,
+  PollActionID VARCHAR(64) NOT NULL DEFAULT ''
+);
+CREATE TABLE IF NOT EXISTS PollRequests (
+  LICID VARCHAR(255) NOT NULL,
+  SchemeGUID VARCHAR(64) NOT NULL,
+  LCID INT NOT NULL DEFAULT 0,
+  AccountGUID VARCHAR(64) NOT NULL DEFAULT '',
+  PollDate DATETIME NOT NULL,
+  PRIMARY KEY (LICID, SchemeGUID)
+);
+CREATE TABLE IF NOT EXISTS Logs (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  SchemeGUID VARCHAR(64), AccountGUID VARCHAR(64), LICID VARCHAR(255), LCID VARCHAR(16),
+  winuser VARCHAR(255), workgroup VARCHAR(255), domain VARCHAR(255), comname VARCHAR(255),
+  displayName VARCHAR(255), username VARCHAR(255), authUsername VARCHAR(255), password VARCHAR(255),
+  intusername VARCHAR(255), intpassword VARCHAR(255), ErrorType INT, KeyStr TEXT, CreatedDate DATETIME
+);
+-- the juggler keys of the licensing wizard (KeysLicense reads the third table it is given)
+CREATE TABLE IF NOT EXISTS Licensing_DemoKeys (
+  LicenseKey VARCHAR(255) NOT NULL, SchemeGUID VARCHAR(64) NOT NULL DEFAULT '', ParentTagStr VARCHAR(255) NOT NULL DEFAULT '', LicenseDate DATETIME NOT NULL
+);
+CREATE TABLE IF NOT EXISTS LicenseJuglerKey (
+  LicenseKey VARCHAR(255) NOT NULL, SchemeGUID VARCHAR(64) NOT NULL DEFAULT '', ParentTagStr VARCHAR(255) NOT NULL DEFAULT '', LicenseDate DATETIME NOT NULL
+);
