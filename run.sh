@@ -34,7 +34,7 @@ start() {
 	dotnet build src/Backend.csproj -nologo -v q
 	stop
 	mkdir -p "$RUN"
-	fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FASTCGI_PORT >"$RUN/fastcgi.log" 2>&1 &
+	fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FASTCGI_PORT </dev/null >"$RUN/fastcgi.log" 2>&1 &
 	echo $! >"$RUN/fastcgi.pid"
 	cat >"$RUN/nginx.conf" <<CONF
 daemon off;
@@ -55,7 +55,7 @@ http {
 	}
 }
 CONF
-	nginx -c "$RUN/nginx.conf" &
+	nginx -c "$RUN/nginx.conf" </dev/null >>"$RUN/nginx.log" 2>&1 &
 	for _ in $(seq 60); do
 		curl -s -o /dev/null "http://127.0.0.1:$PORT/license.aspx" && { echo "site on http://127.0.0.1:$PORT/"; return; }
 		sleep 1
@@ -69,6 +69,7 @@ case "${1:-}" in
 	stop) stop ;;
 	test)
 		start
+		trap stop EXIT
 		dotnet test tests/Backend.Tests -nologo | tee "$RUN/test.log"
 		sed -n 's/.*Failed: *\([0-9]*\), Passed: *\([0-9]*\).*/\2 passed, \1 failed/p' "$RUN/test.log"
 		;;
