@@ -57,7 +57,7 @@ http {
 CONF
 	nginx -c "$RUN/nginx.conf" </dev/null >>"$RUN/nginx.log" 2>&1 &
 	for _ in $(seq 60); do
-		curl -s -o /dev/null "http://127.0.0.1:$PORT/license.aspx" && { echo "site on http://127.0.0.1:$PORT/"; return; }
+		curl -sf -o /dev/null "http://127.0.0.1:$PORT/license.aspx" && { echo "site on http://127.0.0.1:$PORT/"; return; }
 		sleep 1
 	done
 	echo "the site did not start: see $RUN/fastcgi.log" >&2

@@ -87,16 +87,16 @@ CREATE TABLE IF NOT EXISTS PollMessageEditor (
 CREATE TABLE IF NOT EXISTS PollMessages (
   GUID VARCHAR(64) PRIMARY KEY,
   PollMessageID VARCHAR(64) NOT NULL DEFAULT '',
-  AccountGUID VARCHAR(64) NOT NULL DEFAULT '',
-  GroupGUID VARCHAR(64) NOT NULL DEFAULT '',
-  SchemeGUID VARCHAR(64) NOT NULL DEFAULT '', -- set on the messages to the whole scheme
+  AccountGUID VARCHAR(64) NULL, -- one of the three: NULL where the message is not for it
+  GroupGUID VARCHAR(64) NULL,
+  SchemeGUID VARCHAR(64) NULL,
   MessageEditorGUID VARCHAR(64) NOT NULL,
   MessageDateLimit DATETIME NOT NULL,
   CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 CREATE TABLE IF NOT EXISTS PollReloads (
-  AccountGUID VARCHAR(64) NOT NULL DEFAULT '',
-  SchemeGUID VARCHAR(64) NOT NULL DEFAULT '',
+  AccountGUID VARCHAR(64) NULL, -- the account's, else NULL and the scheme's
+  SchemeGUID VARCHAR(64) NULL,
   PollDateLimit DATETIME NOT NULL,
   PollActionID VARCHAR(64) NOT NULL DEFAULT ''
 );
