@@ -117,19 +117,11 @@ namespace Microsoft.VisualBasic.CompilerServices
 
 		public static int ToInteger(object Value)
 		{
-			if (Value == null)
-				return 0;
-			if (Value is bool)
-				return (bool)Value ? -1 : 0;
 			return checked((int)Math.Round(ToDouble(Value), MidpointRounding.ToEven));
 		}
 
 		public static bool ToBoolean(object Value)
 		{
-			if (Value == null)
-				return false;
-			if (Value is bool)
-				return (bool)Value;
 			string text = Value as string;
 			bool b;
 			if (text != null && bool.TryParse(text.Trim(), out b))
