@@ -222,7 +222,7 @@ public class poll : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
 
                         //EXT-4308
                         //get profile from group if group uses prior poll settings it overrides profile settings
-                        if (pollIndex == AutoprovConsts.Polls.Invalid | (pollGroup.Length > 0 && Convert.ToBoolean(pollGroup[0]["priorPoll"])))
+                        if (pollGroup.Length > 0 && (pollIndex == AutoprovConsts.Polls.Invalid | Convert.ToBoolean(pollGroup[0]["priorPoll"])))
                         {
                             pollIndex = (AutoprovConsts.Polls)Convert.ToInt32(pollGroup[0]["pollIndex"]);
                         }

@@ -195,7 +195,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 						
 						DataRow[] drPollGroupsC3 = PollV2.Tables["PollGroups"].Select(string.Format("GUID='{0}'", FilterLiteral(AccountGroupGUID)));
 						
-						if ((int) pollIndex == -1 | (drPollGroupsC3.Length > 0 && Conversions.ToBoolean(drPollGroupsC3[0]["priorPoll"]))) {
+						if (drPollGroupsC3.Length > 0 && ((int) pollIndex == -1 | Conversions.ToBoolean(drPollGroupsC3[0]["priorPoll"]))) {
 							pollIndex = (AutoprovConsts.Polls) Conversions.ToInteger(drPollGroupsC3[0]["pollIndex"]);
 						}
 						
@@ -425,7 +425,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 					if (Operators.CompareString(text.ToLower(), "error", false) != 0 && Operators.CompareString(text.ToLower(), "faultcode", false) != 0) {
 						string message = HelpersObnorelPublic.Common.GetRandomString(6);
 						
-						ResponsePoll(URLParams, profileLicensingEnabled, AutoprovConsts.Polls.nothing, Conversions.ToString(2), message, "", Conversions.ToBoolean(""), Conversions.ToString(false), "");
+						ResponsePoll(URLParams, profileLicensingEnabled, AutoprovConsts.Polls.nothing, Conversions.ToString(2), message, "", false, Conversions.ToString(false), "");
 					}
 				}
 			}

@@ -100,12 +100,16 @@ namespace Backend.Tests
 			string scheme = Scheme(", pollIndex", ", 1");
 			string reloadGroup = Group(scheme, 3, false), noneGroup = Group(scheme, -1, false), priorGroup = Group(scheme, 3, true);
 			string own = Account(scheme, reloadGroup, 0), fromGroup = Account(scheme, reloadGroup, -1), fromScheme = Account(scheme, noneGroup, -1), groupFirst = Account(scheme, priorGroup, 0);
+			string withoutGroup = Account(scheme, "", -1);
 			string priorScheme = Scheme(", pollIndex, priorPoll", ", 0, 1");
 			string schemeFirst = Account(priorScheme, Group(priorScheme, 3, true), 1);
 
 			Assert.Equal("nothing", (string)Command(Poll(page, scheme, own)).Attribute("Value"));
 			Assert.Equal("actionId", (string)Command(Poll(page, scheme, fromGroup)).Attribute("Value"));
 			Assert.Equal("In1", (string)Command(Poll(page, scheme, fromScheme)).Attribute("Value"));
+			var response = Poll(page, scheme, withoutGroup);
+			Assert.Null(Error(response));
+			Assert.Equal("In1", (string)Command(response).Attribute("Value"));
 			Assert.Equal("actionId", (string)Command(Poll(page, scheme, groupFirst)).Attribute("Value"));
 			Assert.Equal("nothing", (string)Command(Poll(page, priorScheme, schemeFirst)).Attribute("Value"));
 		}
@@ -175,16 +179,6 @@ namespace Backend.Tests
 			string answer = Site.GetText(string.Format("{0}?sc=1&lic={1}&sch={2}", page, lic, scheme));
 
 			Assert.Null(Error(XElement.Parse(HelpersNinjaTools.DecryptString(answer, "1234567890"))));
-		}
-
-		[Theory]
-		[InlineData("poll.aspx")]
-		[InlineData("poll2.aspx")]
-		public void Poll_AccountWithoutPollIndexOrGroup_AnswersTryCatch(string page)
-		{
-			string scheme = Scheme();
-
-			Assert.Equal("TryCatch", Error(Poll(page, scheme, Account(scheme, "", -1))));
 		}
 	}
 }
