@@ -33,8 +33,10 @@ public partial class xwcg2016 : System.Web.UI.Page
 	#region "properties"
 	private static XLicense.Lic pLicense;
 	private static DateTime pLicenseValidUntil;
+	[ThreadStatic]
 	private static RequestUrlParams pRequest;
 
+	[ThreadStatic]
 	private static Scheme pScheme;
 
 	private static string pAprTemplatePath;
@@ -1026,11 +1028,11 @@ public partial class xwcg2016 : System.Web.UI.Page
                     var dumpPcInfo = new System.Collections.ArrayList
                     {
                         "----------------- PC Info -----------------",
-                        string.Concat(@"\\Windows user=", pRequest.WINUSER),
-                        string.Concat(@"\\Workgroup=", pRequest.WORKGROUP),
-                        string.Concat(@"\\Domain=", pRequest.DOMAIN),
-                        string.Concat(@"\\Computer name=", pRequest.COMNAME),
-                        string.Concat(@"\\PC-IP=", pRequest.PCIP),
+                        string.Concat(@"\\Windows user=", HttpUtility.HtmlEncode(pRequest.WINUSER)),
+                        string.Concat(@"\\Workgroup=", HttpUtility.HtmlEncode(pRequest.WORKGROUP)),
+                        string.Concat(@"\\Domain=", HttpUtility.HtmlEncode(pRequest.DOMAIN)),
+                        string.Concat(@"\\Computer name=", HttpUtility.HtmlEncode(pRequest.COMNAME)),
+                        string.Concat(@"\\PC-IP=", HttpUtility.HtmlEncode(pRequest.PCIP)),
                         string.Empty,
                         string.Empty
                     };
@@ -1047,7 +1049,7 @@ public partial class xwcg2016 : System.Web.UI.Page
                     echoSb.Insert(0, "------------- Phone Parameter -------------<br><br>");
                 }
 
-                keyStr = Strings.Replace(keyStr, "|", "<br>", 1, -1, CompareMethod.Binary);
+                keyStr = Strings.Replace(HttpUtility.HtmlEncode(keyStr), "|", "<br>", 1, -1, CompareMethod.Binary);
                 keyStr = Strings.Replace(keyStr, "::", "<br>#", 1, -1, CompareMethod.Binary);
 
                 echoSb.Append(keyStr);

@@ -47,7 +47,7 @@ namespace HelpersAutoprov
 				if (logBootstrap)
 				{
 					Directory.CreateDirectory(logFolder);
-					File.AppendAllText(Path.Combine(logFolder, "acs_bootstrap.log"), string.Format("{0:s} {1}{2}{3}{2}", DateTime.Now, url, Environment.NewLine, answer));
+					File.AppendAllText(Path.Combine(logFolder, "acs_bootstrap.log"), string.Format("{0:s} {1}{2}{3}{2}", DateTime.Now, overrideUrl ? url : url.Replace("&password=" + HttpUtility.UrlEncode(password) + "&", "&password=***&"), Environment.NewLine, answer));
 				}
 				foreach (string line in answer.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
 				{

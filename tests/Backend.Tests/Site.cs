@@ -6,9 +6,6 @@ using System.Net.Http;
 using System.Xml.Linq;
 using MySqlConnector;
 
-// xwcg2016 keeps the request in static fields: the classes call the site one after another
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Backend.Tests
 {
 	// the running site and its database, as web/web.config names it

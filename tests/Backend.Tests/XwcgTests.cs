@@ -1,4 +1,7 @@
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
 using HelpersAutoprov;
 using Xunit;
 
@@ -8,13 +11,24 @@ namespace Backend.Tests
 	{
 		private const string Salt = "1234567890"; // the unlicensed server's default salt key
 
-		// each value encrypted as the phone sends it; the answer's lines
-		private static string[] Key(params string[] nameValues)
+		// each value encrypted as the phone sends it
+		private static string Query(params string[] nameValues)
 		{
 			string query = "";
 			for (int i = 0; i + 1 < nameValues.Length; i += 2)
 				query += string.Format("&{0}={1}", nameValues[i], Site.Encode(HelpersNinjaTools.EncryptString(nameValues[i + 1], Salt)));
-			return Site.GetText("xwcg.aspx?" + query.TrimStart('&')).Replace("<br>", "\n").Split('\n');
+			return "xwcg.aspx?" + query.TrimStart('&');
+		}
+
+		// the answer's HTML lines, as a browser shows them
+		private static string[] Lines(string answer)
+		{
+			return answer.Replace("<br>", "\n").Split('\n').Select(WebUtility.HtmlDecode).ToArray();
+		}
+
+		private static string[] Key(params string[] nameValues)
+		{
+			return Lines(Site.GetText(Query(nameValues)));
 		}
 
 		private static string Value(string[] key, string name)
@@ -51,19 +65,41 @@ namespace Backend.Tests
 		public void Xwcg_AccountFoundByItsPC_GetsItsCredentialsAndTheEncryptedPollURLs()
 		{
 			string scheme = Scheme(Template("", "\\CompilerValue\\EncryptPollRequest", "1"));
-			string account = Account(scheme, "", "username, displayName, authUsername, password, winuser, comname", "alice", "Alice", "alice-auth", "secret", "alice", "PC1");
+			string account = Account(scheme, "", "username, displayName, authUsername, password, winuser, comname", "alice", "Alice <alice@example.com>", "alice-auth", "secret", "alice", "PC1");
 
-			var key = Key("id", scheme, "lic", "PHONE1", "lcid", "1031", "winuser", "alice", "ComName", "PC1", "PCIP", "10.0.0.5");
+			string answer = Site.GetText(Query("id", scheme, "lic", "PHONE1", "lcid", "1031", "winuser", "alice", "ComName", "PC1", "PCIP", "10.0.0.5"));
+			var key = Lines(answer);
 
 			Assert.Equal("------------- Phone Parameter -------------", key[0]);
 			Assert.Contains("\\\\Computer name=PC1", key);
-			Assert.Equal("Alice", Value(key, "\\Accounts\\Account_0\\DisplayName"));
+			Assert.Contains("\\Accounts\\Account_0\\DisplayName=Alice &lt;alice@example.com&gt;<br>", answer);
+			Assert.Equal("Alice <alice@example.com>", Value(key, "\\Accounts\\Account_0\\DisplayName"));
 			Assert.Equal("alice", Value(key, "\\Accounts\\Account_0\\Username"));
 			Assert.Equal("secret", Value(key, "\\Accounts\\Account_0\\Password"));
 			Assert.Equal(string.Format("http://127.0.0.1:8080/poll.aspx?sc=1&lic=%%license_id%%&lcid=1031&sch={0}&acc={1}&aid=---ActivationID---", scheme, account),
 			             Value(key, "\\AutoProvisioning\\KeepAlivePollFetchURLs"));
 			Assert.Equal(6, key.Count(x => x.StartsWith("#http://127.0.0.1:8080/poll2.aspx?sc=1&lic=%%license_id%%&lcid=1031")));
 			Assert.Equal("1", Value(key, "\\System\\IsDemoVersion"));
+		}
+
+		[Fact]
+		public void Xwcg_ConcurrentRequests_EachGetTheirOwnSchemeAndAccount()
+		{
+			string template = Template("", "\\Audio\\Volume", "9");
+			string[] schemes = { Scheme(template), Scheme(template) };
+			string[] users = { "dave", "erin" };
+			for (int i = 0; i < 2; i++)
+				Account(schemes[i], "", "username, winuser", users[i], users[i]);
+
+			string[][] keys;
+			using (HttpClient client = new HttpClient())
+				keys = Task.WhenAll(Enumerable.Range(0, 20).Select(i => client.GetStringAsync(Site.Url + Query("id", schemes[i % 2], "lic", "PHONE1", "winuser", users[i % 2])))).Result.Select(Lines).ToArray();
+
+			for (int i = 0; i < keys.Length; i++)
+			{
+				Assert.Equal(users[i % 2], Value(keys[i], "\\Accounts\\Account_0\\Username"));
+				Assert.Contains("&sch=" + schemes[i % 2] + "&", Value(keys[i], "\\AutoProvisioning\\KeepAlivePollFetchURLs"));
+			}
 		}
 
 		[Fact]
