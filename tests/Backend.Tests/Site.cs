@@ -13,7 +13,7 @@ namespace Backend.Tests
 	{
 		public const string Url = "http://127.0.0.1:8080/";
 
-		private static readonly HttpClient Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+		public static readonly HttpClient Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
 
 		public static HttpResponseMessage Get(string path)
 		{

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Threading.Tasks;
 using HelpersAutoprov;
 using Xunit;
@@ -91,9 +90,7 @@ namespace Backend.Tests
 			for (int i = 0; i < 2; i++)
 				Account(schemes[i], "", "username, winuser", users[i], users[i]);
 
-			string[][] keys;
-			using (HttpClient client = new HttpClient())
-				keys = Task.WhenAll(Enumerable.Range(0, 20).Select(i => client.GetStringAsync(Site.Url + Query("id", schemes[i % 2], "lic", "PHONE1", "winuser", users[i % 2])))).Result.Select(Lines).ToArray();
+			var keys = Task.WhenAll(Enumerable.Range(0, 20).Select(i => Site.Client.GetStringAsync(Site.Url + Query("id", schemes[i % 2], "lic", "PHONE1", "winuser", users[i % 2])))).Result.Select(Lines).ToArray();
 
 			for (int i = 0; i < keys.Length; i++)
 			{
