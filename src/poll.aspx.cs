@@ -65,14 +65,14 @@ public class poll : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
         bool goLic, reloaded;
         int devNumber;
         int maxDevNumber, pollPeriod, Polls;
-        DataRow[] ponames;
+        DataRow[] foundReloads;
         bool msgBody;
         string PollAction;
         AutoprovConsts.Polls pollIndex;
         string xmlString, PollMessageId, sWhere, pollMessage;
         DataRow[] foundMessages;
         string messageGroupGUID, messageSchemeGUID, messageEditorGUID, messageGUID;
-        DataRow[] foundMessageEx;
+        DataRow[] foundMessageEditor;
         string messagePosition;
         StringBuilder xmlData = new StringBuilder();
         string saltKey = "";
@@ -280,12 +280,12 @@ public class poll : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
                         whereClause = string.Format("SchemeGUID='{0}' AND PollDateLimit>'{1}'", FilterValue(URLParams.SchemeGUID), Common.MySqlDate(DateTime.Now, true));
                     }
 
-                    ponames = PollData.Tables["PollReloads"].Select(whereClause);
+                    foundReloads = PollData.Tables["PollReloads"].Select(whereClause);
 
-                    if (ponames.Length > 0 && !string.IsNullOrEmpty(Convert.ToString(ponames[0]["PollActionID"])))
+                    if (foundReloads.Length > 0 && !string.IsNullOrEmpty(Convert.ToString(foundReloads[0]["PollActionID"])))
                     {
                         pollIndex = AutoprovConsts.Polls.Reload;
-                        PollAction = Convert.ToString(ponames[0]["PollActionID"]);
+                        PollAction = Convert.ToString(foundReloads[0]["PollActionID"]);
                     }
 
                     if (foundMessages != null && foundMessages.Length > 0)
@@ -294,21 +294,21 @@ public class poll : System.Web.UI.Page, System.Web.SessionState.IRequiresSession
                         messageGUID = Convert.ToString(foundMessages[0]["GUID"]);
                         messageEditorGUID = Convert.ToString(foundMessages[0]["MessageEditorGUID"]);
 
-                        foundMessageEx = PollData.Tables["PollMessageEditor"].Select(string.Format("GUID='{0}'", messageEditorGUID));
-                        if (foundMessageEx.Length > 0)
+                        foundMessageEditor = PollData.Tables["PollMessageEditor"].Select(string.Format("GUID='{0}'", messageEditorGUID));
+                        if (foundMessageEditor.Length > 0)
                         {
-                            pollMessage = Convert.ToString(foundMessageEx[0]["Message"]);
+                            pollMessage = Convert.ToString(foundMessageEditor[0]["Message"]);
                             pollMessage = Common.Base64Encode(pollMessage, Common.Base64Coding.UTF_8);
-                            messagePosition = Enum.GetName(typeof(AutoprovConsts.Intern.MessagePosition), foundMessageEx[0]["Position"]);
+                            messagePosition = Enum.GetName(typeof(AutoprovConsts.Intern.MessagePosition), foundMessageEditor[0]["Position"]);
 
                             xmlData.Append("<Message");
-                            xmlData.AppendFormat(" Width=\"{0}\"", foundMessageEx[0]["Width"]);
-                            xmlData.AppendFormat(" Height=\"{0}\"", foundMessageEx[0]["Height"]);
-                            xmlData.AppendFormat(" Modal=\"{0}\"", foundMessageEx[0]["Modal"]);
-                            xmlData.AppendFormat(" FadeInMS=\"{0}\"", foundMessageEx[0]["FadeInMs"]);
-                            xmlData.AppendFormat(" FormBorder=\"{0}\"", foundMessageEx[0]["FormBorder"]);
+                            xmlData.AppendFormat(" Width=\"{0}\"", foundMessageEditor[0]["Width"]);
+                            xmlData.AppendFormat(" Height=\"{0}\"", foundMessageEditor[0]["Height"]);
+                            xmlData.AppendFormat(" Modal=\"{0}\"", foundMessageEditor[0]["Modal"]);
+                            xmlData.AppendFormat(" FadeInMS=\"{0}\"", foundMessageEditor[0]["FadeInMs"]);
+                            xmlData.AppendFormat(" FormBorder=\"{0}\"", foundMessageEditor[0]["FormBorder"]);
                             xmlData.AppendFormat(" Position=\"{0}\"", messagePosition);
-                            xmlData.AppendFormat(" TopMost=\"{0}\"", foundMessageEx[0]["TopMost"]);
+                            xmlData.AppendFormat(" TopMost=\"{0}\"", foundMessageEditor[0]["TopMost"]);
                             xmlData.AppendFormat(">{0}</Message>", pollMessage);
                             xmlString = xmlData.ToString();
 

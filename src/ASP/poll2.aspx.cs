@@ -79,7 +79,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 			
 			HelpersAutoprov.IncomingParams.Poll URLParams;
 			int seats;
-			System.Data.DataSet PollV2;
+			System.Data.DataSet PollData;
 			bool profilesAreLoaded;
 			
 			while (true) {
@@ -101,7 +101,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 					seats = 0;
 				}
 				
-				PollV2 = (System.Data.DataSet)Application["AppVarName_PollData"];
+				PollData = (System.Data.DataSet)Application["AppVarName_PollData"];
 				
 				profilesAreLoaded = (Operators.CompareString(URLParams.Profile.Scheme.GUID, "", false) > 0 & URLParams.Profile.Scheme.active & (URLParams.Profile.Scheme.validUntil.Year == 1899 | DateTime.Compare(URLParams.Profile.Scheme.validUntil, DateAndTime.Today.AddDays(-1)) > 0));
 				
@@ -171,7 +171,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 			}
 			
 			if (Operators.CompareString(URLParams.SchemeGUID, "", false) > 0 | Operators.CompareString(URLParams.AccountGUID, "", false) > 0) {
-				bool accountMortgage = false;
+				bool accountFound = false;
 				
 				AutoprovConsts.Polls pollIndex = AutoprovConsts.Polls.nothing;
 				
@@ -184,59 +184,59 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 				System.Data.DataRow[] drPollMessages = null;
 				
 				if (Operators.CompareString(URLParams.AccountGUID, "", false) > 0) {
-					DataRow[] drPollAccountsC2 = PollV2.Tables["PollAccounts"].Select(string.Format("GUID='{0}'", FilterLiteral(URLParams.AccountGUID)));
+					DataRow[] drPollAccounts = PollData.Tables["PollAccounts"].Select(string.Format("GUID='{0}'", FilterLiteral(URLParams.AccountGUID)));
 					
-					if (drPollAccountsC2.Length > 0) {
-						accountMortgage = true;
+					if (drPollAccounts.Length > 0) {
+						accountFound = true;
 						
-						pollIndex = (AutoprovConsts.Polls) Conversions.ToInteger(drPollAccountsC2[0]["pollIndex"]);
+						pollIndex = (AutoprovConsts.Polls) Conversions.ToInteger(drPollAccounts[0]["pollIndex"]);
 						
-						string AccountGroupGUID = Conversions.ToString(drPollAccountsC2[0]["GroupGUID"]);
+						string AccountGroupGUID = Conversions.ToString(drPollAccounts[0]["GroupGUID"]);
 						
-						DataRow[] drPollGroupsC3 = PollV2.Tables["PollGroups"].Select(string.Format("GUID='{0}'", FilterLiteral(AccountGroupGUID)));
+						DataRow[] drPollGroups = PollData.Tables["PollGroups"].Select(string.Format("GUID='{0}'", FilterLiteral(AccountGroupGUID)));
 						
-						if (drPollGroupsC3.Length > 0 && ((int) pollIndex == -1 | Conversions.ToBoolean(drPollGroupsC3[0]["priorPoll"]))) {
-							pollIndex = (AutoprovConsts.Polls) Conversions.ToInteger(drPollGroupsC3[0]["pollIndex"]);
+						if (drPollGroups.Length > 0 && ((int) pollIndex == -1 | Conversions.ToBoolean(drPollGroups[0]["priorPoll"]))) {
+							pollIndex = (AutoprovConsts.Polls) Conversions.ToInteger(drPollGroups[0]["pollIndex"]);
 						}
 						
 						if ((int) pollIndex == -1 | URLParams.Profile.Scheme.priorPoll) {
 							pollIndex = (AutoprovConsts.Polls) URLParams.Profile.Scheme.pollIndex;
 						}
 						
-						if (PollV2.Tables["PollMessages"].Rows.Count > 0) {
+						if (PollData.Tables["PollMessages"].Rows.Count > 0) {
 							string queryMsg = string.Format("AccountGUID='{0}' AND MessageDateLimit>'{1}'", FilterLiteral(URLParams.AccountGUID), HelpersObnorelPublic.Common.MySqlDate(DateAndTime.Now, true));
-							drPollMessages = PollV2.Tables["PollMessages"].Select(queryMsg, "CreatedDate ASC");
+							drPollMessages = PollData.Tables["PollMessages"].Select(queryMsg, "CreatedDate ASC");
 							
 							if (drPollMessages.Length == 0) {
 								queryMsg = string.Format("GroupGUID='{0}' AND MessageDateLimit>'{1}'", FilterLiteral(AccountGroupGUID), HelpersObnorelPublic.Common.MySqlDate(DateAndTime.Now, true));
-								drPollMessages = PollV2.Tables["PollMessages"].Select(queryMsg, "CreatedDate ASC");
+								drPollMessages = PollData.Tables["PollMessages"].Select(queryMsg, "CreatedDate ASC");
 							}
 						}
 					}
 				}
 				
-				if (!accountMortgage) {
+				if (!accountFound) {
 					pollIndex = (AutoprovConsts.Polls) URLParams.Profile.Scheme.pollIndex;
 				}
 				
 				if (drPollMessages == null || drPollMessages.Length == 0) {
-					if (PollV2.Tables["PollMessages"].Rows.Count > 0) {
+					if (PollData.Tables["PollMessages"].Rows.Count > 0) {
 						string queryMsg = string.Format("SchemeGUID='{0}' AND MessageDateLimit>'{1}'", FilterLiteral(URLParams.SchemeGUID), HelpersObnorelPublic.Common.MySqlDate(DateAndTime.Now, true));
-						drPollMessages = PollV2.Tables["PollMessages"].Select(queryMsg, "CreatedDate ASC");
+						drPollMessages = PollData.Tables["PollMessages"].Select(queryMsg, "CreatedDate ASC");
 					}
 				}
 				
 				if ((int) pollIndex > 0) {
 					//Reload
-					string strquery22 = "";
+					string reloadQuery = "";
 					
 					if (Operators.CompareString(URLParams.AccountGUID, "", false) > 0) {
-						strquery22 = string.Format("AccountGUID='{0}' AND PollDateLimit>'{1}'", FilterLiteral(URLParams.AccountGUID), HelpersObnorelPublic.Common.MySqlDate(DateAndTime.Now, true));
+						reloadQuery = string.Format("AccountGUID='{0}' AND PollDateLimit>'{1}'", FilterLiteral(URLParams.AccountGUID), HelpersObnorelPublic.Common.MySqlDate(DateAndTime.Now, true));
 					} else {
-						strquery22 = string.Format("SchemeGUID='{0}' AND PollDateLimit>'{1}'", FilterLiteral(URLParams.SchemeGUID), HelpersObnorelPublic.Common.MySqlDate(DateAndTime.Now, true));
+						reloadQuery = string.Format("SchemeGUID='{0}' AND PollDateLimit>'{1}'", FilterLiteral(URLParams.SchemeGUID), HelpersObnorelPublic.Common.MySqlDate(DateAndTime.Now, true));
 					}
 					
-					DataRow[] drPollReloads = PollV2.Tables["PollReloads"].Select(strquery22);
+					DataRow[] drPollReloads = PollData.Tables["PollReloads"].Select(reloadQuery);
 					
 					if (drPollReloads.Length > 0 && Operators.ConditionalCompareObjectGreater(drPollReloads[0]["PollActionID"], "", false)) {
 						pollIndex = AutoprovConsts.Polls.actionId;
@@ -250,13 +250,13 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 						string MessageGuid = Conversions.ToString(drPollMessages[0]["GUID"]);
 						string EditorGUID = Conversions.ToString(drPollMessages[0]["MessageEditorGUID"]);
 						
-						DataRow[] drPollMessageEditor = PollV2.Tables["PollMessageEditor"].Select(string.Format("GUID='{0}'", FilterLiteral(EditorGUID)));
+						DataRow[] drPollMessageEditor = PollData.Tables["PollMessageEditor"].Select(string.Format("GUID='{0}'", FilterLiteral(EditorGUID)));
 						
 						if (drPollMessageEditor.Length > 0) {
 							string messageBody = Conversions.ToString(drPollMessageEditor[0]["Message"]);
 							messageBody = HelpersObnorelPublic.Common.Base64Encode(messageBody, HelpersObnorelPublic.Common.Base64Coding.Base64String);
 							
-							string messagePostion = Enum.GetName(typeof(AutoprovConsts.Intern.MessagePosition), RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["Position"]));
+							string messagePosition = Enum.GetName(typeof(AutoprovConsts.Intern.MessagePosition), RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["Position"]));
 							
 							StringBuilder strBuilder = new StringBuilder();
 							strBuilder.Append("<Message");
@@ -265,7 +265,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 							strBuilder.AppendFormat(" Modal=\"{0}\"", RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["Modal"]));
 							strBuilder.AppendFormat(" FadeInMS=\"{0}\"", RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["FadeInMs"]));
 							strBuilder.AppendFormat(" FormBorder=\"{0}\"", RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["FormBorder"]));
-							strBuilder.AppendFormat(" Position=\"{0}\"", messagePostion);
+							strBuilder.AppendFormat(" Position=\"{0}\"", messagePosition);
 							strBuilder.AppendFormat(" TopMost=\"{0}\"", RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["TopMost"]));
 							strBuilder.AppendFormat(">{0}</Message>", messageBody);
 							
@@ -409,13 +409,13 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 	private void ACSPoll(HelpersAutoprov.IncomingParams.Poll URLParams, bool profileLicensingEnabled, string schemeGUID, string licid, int lcid, string acs_username, string acs_password, HelpersAutoprov.XLicense.Lic lic)
 	{
 		if (Operators.CompareString(acs_username, "", false) > 0 & Operators.CompareString(acs_password, "", false) > 0 && HelpersAutoprov.XLicense.ModuleIsenabled(lic, HelpersAutoprov.XLicense.Enums.Modules.ACS)) {
-			string acsname = Queries2.Poll.GetACSServer(schemeGUID);
+			string acsServer = Queries2.Poll.GetACSServer(schemeGUID);
 			
-			if (Operators.CompareString(acsname, "", false) > 0) {
+			if (Operators.CompareString(acsServer, "", false) > 0) {
 				acs_username = HelpersAutoprov.HelpersNinjaTools.DecryptString(acs_username, lic.saltKey);
 				acs_password = HelpersAutoprov.HelpersNinjaTools.DecryptString(acs_password, lic.saltKey);
 				
-				ArrayList acsResponse = HelpersAutoprov.ACS.RequestParams(acsname, schemeGUID, licid, lcid, acs_username, acs_password, HelpersAutoprov.ACS.EventCodes.PollRequest, false, false, "");
+				ArrayList acsResponse = HelpersAutoprov.ACS.RequestParams(acsServer, schemeGUID, licid, lcid, acs_username, acs_password, HelpersAutoprov.ACS.EventCodes.PollRequest, false, false, "");
 				
 				if (acsResponse.Count > 0) {
 					ACS.ACSParam param = acsResponse[0] == null ? default(ACS.ACSParam) : (ACS.ACSParam) acsResponse[0];

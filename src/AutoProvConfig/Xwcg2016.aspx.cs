@@ -636,7 +636,7 @@ public partial class xwcg2016 : System.Web.UI.Page
 
 			string brand2UseLater;
 
-			bool encyrptPollParams2UseLater;
+			bool encryptPollParams2UseLater;
 			bool appendLCID2UseLater;
 
 			if (@params.AprParams.Count == 0)
@@ -693,16 +693,16 @@ public partial class xwcg2016 : System.Web.UI.Page
             string encPollACSPassword = HelpersNinjaTools.EncryptString(pRequest.ACSPassword, pLicense.saltKey);
 
             #region "KeepAlive_PollFetchURL"
-            encyrptPollParams2UseLater = @params.ParamValueIsTrue("\\CompilerValue\\EncryptPollRequest");
+            encryptPollParams2UseLater = @params.ParamValueIsTrue("\\CompilerValue\\EncryptPollRequest");
             appendLCID2UseLater = @params.ParamValueIsTrue("\\CompilerValue\\AppendLCIDToPollURL");
 
-            string replForEncPollURL = Conversions.ToString(Interaction.IIf(encyrptPollParams2UseLater, "%%license_id%%", pRequest.LIC));
+            string replForEncPollURL = Conversions.ToString(Interaction.IIf(encryptPollParams2UseLater, "%%license_id%%", pRequest.LIC));
 
             string replacedForAppendLCIDPollURL = Conversions.ToString(Interaction.IIf(appendLCID2UseLater, "%%lcid%%", pRequest.LCID));
             string[] pollURLVars = { replForEncPollURL, replacedForAppendLCIDPollURL, pRequest.ID, accountGUID };
 
 
-            string keepAlivePollFetchURL = Conversions.ToString(Interaction.IIf(encyrptPollParams2UseLater, "?sc=1&lic={0}&lcid={1}&sch={2}&acc={3}&aid=---ActivationID---", "?lic={0}&lcid={1}&sch={2}&acc={3}&aid=---ActivationID---"));
+            string keepAlivePollFetchURL = Conversions.ToString(Interaction.IIf(encryptPollParams2UseLater, "?sc=1&lic={0}&lcid={1}&sch={2}&acc={3}&aid=---ActivationID---", "?lic={0}&lcid={1}&sch={2}&acc={3}&aid=---ActivationID---"));
 
             if (pLicense.AppendIsDemoToPollFetchURL)
             {
@@ -1060,10 +1060,10 @@ public partial class xwcg2016 : System.Web.UI.Page
             {
                 Queries2.XWCG.addLog(pScheme.GUID, accountGUID, pRequest.LIC, pRequest.LCID, "", "", "", "", pRequest.DISPLAY, pRequest.USER, pRequest.AUTH, pRequest.PASSWORD, pRequest.INTUSERNAME, pRequest.INTPASSWORD, errorType, keyStr);
 
-                string temp = @params.GetParamValue("\\CompilerValue\\AlternativeAPR");
-                if (Operators.CompareString(temp, "", false) > 0)
+                string alternativeAprPath = @params.GetParamValue("\\CompilerValue\\AlternativeAPR");
+                if (Operators.CompareString(alternativeAprPath, "", false) > 0)
                 {
-                    pAprTemplatePath = temp;
+                    pAprTemplatePath = alternativeAprPath;
                 }
 
                 string bufferFileName     = "";
@@ -1086,7 +1086,7 @@ public partial class xwcg2016 : System.Web.UI.Page
 		{
 			bool logBootstrap = string.Compare(Consts.g_WC_ACS_REQUESTS_LOG_BOOTSTRAP, "1", false) == 0;
 			bool overrideUrl = false;
-			string webConfigPath = Path.Combine(HttpContext.Current.Request.PhysicalApplicationPath, Consts.g_WC_ACS_REQUESTS_LOG_FOLDER);
+			string logFolder = Path.Combine(HttpContext.Current.Request.PhysicalApplicationPath, Consts.g_WC_ACS_REQUESTS_LOG_FOLDER);
 
 			ArrayList results = HelpersAutoprov.ACS.RequestParams(
 				pScheme.ACSServer,
@@ -1098,7 +1098,7 @@ public partial class xwcg2016 : System.Web.UI.Page
 				EventCodes.UserRequestSchemes,
 				logBootstrap,
 				overrideUrl,
-				webConfigPath);
+				logFolder);
 
 			if (results != null)
 			{
