@@ -17,7 +17,6 @@ using HelpersAutoprov;
 using System.Text;
 using HelpersObnorelPublic;
 using Microsoft.VisualBasic.CompilerServices;
-using System.Runtime.CompilerServices;
 using ASP;
 
 public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
@@ -134,7 +133,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 			int noOfPolls;
 			
 			if (seats > 0 & !URLParams.IsDemo) {
-				noOfPolls = (int) (Queries2.Poll.GetActivePolls(pXlic.pollTimer, HelpersAutoprov.Profiles.GetSchemes(), URLParams.LICID));
+				noOfPolls = Queries2.Poll.GetActivePolls(pXlic.pollTimer, HelpersAutoprov.Profiles.GetSchemes(), URLParams.LICID);
 				
 				if (seats <= noOfPolls) {
 					this.ResponsePoll(URLParams, poll2.Errors.NotEnoughSeatsForLicense, profileLicensingEnabled, "");
@@ -150,7 +149,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 					polltimer = pXlic.pollTimer;
 				}
 				
-				noOfPolls = (int) (Queries2.Poll.GetActivePolls(polltimer, URLParams.SchemeGUID, URLParams.LICID));
+				noOfPolls = Queries2.Poll.GetActivePolls(polltimer, URLParams.SchemeGUID, URLParams.LICID);
 				
 				if (maxlicences > 0 & maxlicences <= noOfPolls) {
 					this.ResponsePoll(URLParams, poll2.Errors.NotEnoughSeatsForScheme, profileLicensingEnabled, "");
@@ -195,11 +194,11 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 						
 						DataRow[] drPollGroups = PollData.Tables["PollGroups"].Select(string.Format("GUID='{0}'", FilterLiteral(AccountGroupGUID)));
 						
-						if (drPollGroups.Length > 0 && ((int) pollIndex == -1 | Conversions.ToBoolean(drPollGroups[0]["priorPoll"]))) {
+						if (drPollGroups.Length > 0 && (pollIndex == AutoprovConsts.Polls.offline | Conversions.ToBoolean(drPollGroups[0]["priorPoll"]))) {
 							pollIndex = (AutoprovConsts.Polls) Conversions.ToInteger(drPollGroups[0]["pollIndex"]);
 						}
 						
-						if ((int) pollIndex == -1 | URLParams.Profile.Scheme.priorPoll) {
+						if (pollIndex == AutoprovConsts.Polls.offline | URLParams.Profile.Scheme.priorPoll) {
 							pollIndex = (AutoprovConsts.Polls) URLParams.Profile.Scheme.pollIndex;
 						}
 						
@@ -226,7 +225,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 					}
 				}
 				
-				if ((int) pollIndex > 0) {
+				if (pollIndex > AutoprovConsts.Polls.nothing) {
 					//Reload
 					string reloadQuery = "";
 					
@@ -256,17 +255,17 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 							string messageBody = Conversions.ToString(drPollMessageEditor[0]["Message"]);
 							messageBody = HelpersObnorelPublic.Common.Base64Encode(messageBody, HelpersObnorelPublic.Common.Base64Coding.Base64String);
 							
-							string messagePosition = Enum.GetName(typeof(AutoprovConsts.Intern.MessagePosition), RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["Position"]));
+							string messagePosition = Enum.GetName(typeof(AutoprovConsts.Intern.MessagePosition), drPollMessageEditor[0]["Position"]);
 							
 							StringBuilder strBuilder = new StringBuilder();
 							strBuilder.Append("<Message");
-							strBuilder.AppendFormat(" Width=\"{0}\"", RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["Width"]));
-							strBuilder.AppendFormat(" Height=\"{0}\"", RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["Height"]));
-							strBuilder.AppendFormat(" Modal=\"{0}\"", RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["Modal"]));
-							strBuilder.AppendFormat(" FadeInMS=\"{0}\"", RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["FadeInMs"]));
-							strBuilder.AppendFormat(" FormBorder=\"{0}\"", RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["FormBorder"]));
+							strBuilder.AppendFormat(" Width=\"{0}\"", drPollMessageEditor[0]["Width"]);
+							strBuilder.AppendFormat(" Height=\"{0}\"", drPollMessageEditor[0]["Height"]);
+							strBuilder.AppendFormat(" Modal=\"{0}\"", drPollMessageEditor[0]["Modal"]);
+							strBuilder.AppendFormat(" FadeInMS=\"{0}\"", drPollMessageEditor[0]["FadeInMs"]);
+							strBuilder.AppendFormat(" FormBorder=\"{0}\"", drPollMessageEditor[0]["FormBorder"]);
 							strBuilder.AppendFormat(" Position=\"{0}\"", messagePosition);
-							strBuilder.AppendFormat(" TopMost=\"{0}\"", RuntimeHelpers.GetObjectValue(drPollMessageEditor[0]["TopMost"]));
+							strBuilder.AppendFormat(" TopMost=\"{0}\"", drPollMessageEditor[0]["TopMost"]);
 							strBuilder.AppendFormat(">{0}</Message>", messageBody);
 							
 							pollMessage = strBuilder.ToString();
@@ -386,7 +385,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 		//ERRORS
 		XML.XmlBuilder.XmlAppendNode(doc, doc.ChildNodes[1], "Message", new XML.XmlBuilder.XmlNodeAttribute("Value", string.Format("{0}message.aspx?type=8&lcid={1}", (pXlic != null ? pXlic.autoprovURL : ""), URLParams.LCID)), "");
 		
-		if (err > 0) {
+		if (err > poll2.Errors.NotSet) {
 			XmlNode nodeErrors = XML.XmlBuilder.XmlAppendNode(doc, doc.ChildNodes[1], "Errors", "");
 			
 			List<XML.XmlBuilder.XmlNodeAttribute> nodeAttributesError = new List<XML.XmlBuilder.XmlNodeAttribute>();
@@ -425,7 +424,7 @@ public class poll2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessio
 					if (Operators.CompareString(text.ToLower(), "error", false) != 0 && Operators.CompareString(text.ToLower(), "faultcode", false) != 0) {
 						string message = HelpersObnorelPublic.Common.GetRandomString(6);
 						
-						ResponsePoll(URLParams, profileLicensingEnabled, AutoprovConsts.Polls.nothing, Conversions.ToString(2), message, "", false, Conversions.ToString(false), "");
+						ResponsePoll(URLParams, profileLicensingEnabled, AutoprovConsts.Polls.nothing, Conversions.ToString((int) AutoprovConsts.Polls.ACS), message, "", false, Conversions.ToString(false), "");
 					}
 				}
 			}

@@ -708,7 +708,7 @@ public partial class xwcg2016 : System.Web.UI.Page
             {
                 keepAlivePollFetchURL += "&isdemo=%%IsDemoVersion%%";
             }
-            string pollKAFetchParams = string.Format(keepAlivePollFetchURL, (object[])pollURLVars);
+            string pollKAFetchParams = string.Format(keepAlivePollFetchURL, pollURLVars);
 
             string[] allKeepAliveVars = { pLicense.autoprovURL, "poll.aspx", pollKAFetchParams, autoProvURL2UseLater };
             string pollKAfetchFinalStr = string.Format("{0}{1}{2}{3}", allKeepAliveVars);
